@@ -1,0 +1,84 @@
+using torneTec.Veos.Common.Components.MessageBrowserPanel.ET;
+using torneTec.Veos.Common.Libraries.VeosCore.Logging;
+using torneTec.Veos.Common.Libraries.VeosTypes;
+using torneTec.Veos.Components.VeosPlayer.Messages;
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Windows.Forms;
+
+namespace torneTec.Veos.Components.VeosPlayer.Utilities
+{
+    /// <summary>
+    /// Opens product help either through the help desk program or through the WinForms help viewer.
+    /// </summary>
+    static class HelpManager
+    {
+        private const string Helpfilename = "VEOS.chm";
+        private const string HelpDeskFilename = "torneTecHelpDesk.chm";
+
+        internal static void ShowContents()
+        {
+            String rootPath = "";
+            // Rebuild the help file path without its "Online" segments
+            String[] paths = torneTec.Veos.Libraries.EnvironmentManager.EnvironmentManager.Instance.ApplicationEnvironment.GetHelpFilePath().Split('\\');
+            foreach (String elem in paths)
+            {
+                if (elem != "Online" )
+                {
+                    rootPath += elem + "\\";
+                }
+            }
+            string helpDeskPath = Path.Combine(rootPath, "torneTecHelpDesk.exe");
+            var helpdeskStartInfo = new ProcessStartInfo
+            {
+                FileName = helpDeskPath,
+                Arguments = String.Format("{0}", Helpfilename),
+                ErrorDialog = true,
+                UseShellExecute = false,
+                WorkingDirectory = rootPath
+            };
+            // A launch failure is only written to the console; the user sees nothing beyond any
+            // error dialog the system shows.
+            try
+            {
+                System.Diagnostics.Process.Start(helpdeskStartInfo);
+            }
+            catch(Exception exp)
+            {
+                Console.WriteLine(exp.Message + helpdeskStartInfo.FileName);
+            }
+        }
+
+        internal static void ShowSearch()
+        {
+            ShowHelp(Path.Combine(torneTec.Veos.Libraries.EnvironmentManager.EnvironmentManager.Instance.ApplicationEnvironment.GetHelpFilePath(), HelpDeskFilename), HelpNavigator.Find);
+        }
+        internal static void ShowUsing()
+        {
+            ShowHelp(Path.Combine(torneTec.Veos.Libraries.EnvironmentManager.EnvironmentManager.Instance.ApplicationEnvironment.GetHelpFilePath(), HelpDeskFilename), HelpNavigator.TableOfContents);
+        }
+
+        private static void ShowHelp(string helpFile, HelpNavigator helpNavigator)
+        {
+            // A missing file is reported in the message browser with a link to the path, not
+            // thrown.
+            if (string.IsNullOrEmpty(helpFile))
+            {
+                return;
+            }
+            if (!File.Exists(helpFile))
+            {
+                IOffSimRawMessage fileOpenFailedMessage = new FileOpenFailedMessage(helpFile, OffSimApplicationComponent.MessageBrowserPanel.EncodeParameterLinkInfo("url", helpFile));
+                OffSimApplicationComponent.MessageBrowserPanel.SubmitDisplay(fileOpenFailedMessage);
+            }
+            else
+            {
+                // An unshown form with a created handle serves as the parent the help call needs.
+                Form form = new Form();
+                form.CreateControl();
+                Help.ShowHelp(form, helpFile, helpNavigator, "");
+            }
+        }
+    }
+}
