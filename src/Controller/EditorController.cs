@@ -126,11 +126,11 @@ namespace torneTec.Veos.Components.VeosPlayer.Controller
             string[] formats = e.Data.GetFormats();
             var sourceTreeNode = default(TreeNode);
             
-            // The dragged TreeNode is read from the second data format; if there is only one
-            // format, no node is found and the effect is left as it was.
-            if (formats.Length > 1)
+            // The dragged TreeNode is read from the last data format: .NET Framework holds it
+            // under the second of two formats, Mono under a single one.
+            if (formats.Length > 0)
             {
-                sourceTreeNode = e.Data.GetData(formats[1]) as TreeNode;
+                sourceTreeNode = e.Data.GetData(formats[formats.Length - 1]) as TreeNode;
             }
 
 

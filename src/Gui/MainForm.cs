@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using torneTec.Veos.Components.SimulationControl.Entities;
 using torneTec.Veos.Components.SimulationControl.States;
 using torneTec.Veos.Components.VeosPlayer.Controller;
-using torneTec.Veos.Components.VeosPlayer.Controller.CodeTesting;
 using torneTec.Veos.Components.VeosPlayer.Messages;
 using torneTec.Veos.Components.VeosPlayer.Properties;
 using torneTec.Veos.Components.VeosPlayer.TreeNodes;
@@ -99,7 +98,7 @@ namespace torneTec.Veos.Components.VeosPlayer.Gui
             base.OnFormClosing(e);
             // Closing goes ahead only if the controller agrees; otherwise e.Cancel keeps the
             // window open. A successful close resets the controller.
-            if (OffSimController.Instance.Close(fromMenu: false))
+            if (OffSimController.Instance.Close(discardChanges: false))
             {
                 OffSimController.Instance.Reset();
             }
@@ -185,6 +184,18 @@ namespace torneTec.Veos.Components.VeosPlayer.Gui
             {
                 UpdateTreeViewNodeProjectName(simulationObject);
             }   
+        }
+
+        /// <summary>
+        /// Gives the project's node in the outgoing tree the project's new name, as text and key.
+        /// </summary>
+        private void UpdateTreeViewNodeProjectName(object project)
+        {
+            if (projectTreeView_OutgoingPorts.Nodes.Count > 0)
+            {
+                TreeNode projectNode = projectTreeView_OutgoingPorts.Nodes[0];
+                projectNode.Name = projectNode.Text = ((IEntity)project).Name;
+            }
         }
 
         private void OnControllerProjectClosed(object sender)
@@ -564,6 +575,8 @@ namespace torneTec.Veos.Components.VeosPlayer.Gui
                 }
 
                 toolStripContainer.TopToolStripPanel.Controls.Add(menuStrip);
+                // Mono keeps the tool strip panel one row high; the rows' height is its minimum.
+                toolStripContainer.TopToolStripPanel.MinimumSize = new System.Drawing.Size(0, barButtonStrips[0].Height + menuStrip.Height);
                 CommandFactory.Instance.UpdateButtonStates();
             }
         }

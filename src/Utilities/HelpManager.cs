@@ -1,5 +1,3 @@
-using torneTec.Veos.Common.Components.MessageBrowserPanel.ET;
-using torneTec.Veos.Common.Libraries.VeosCore.Logging;
 using torneTec.Veos.Common.Libraries.VeosTypes;
 using torneTec.Veos.Components.VeosPlayer.Messages;
 using System;
