@@ -575,10 +575,20 @@ namespace torneTec.Veos.Components.VeosPlayer.Gui
                 }
 
                 toolStripContainer.TopToolStripPanel.Controls.Add(menuStrip);
-                // Mono keeps the tool strip panel one row high; the rows' height is its minimum.
+                // Mono keeps the tool strip panel one row high and, once the window shows, moves
+                // the tool strips onto each other: the rows' height is made the panel's minimum,
+                // and the window is laid out again when it first idles.
                 toolStripContainer.TopToolStripPanel.MinimumSize = new System.Drawing.Size(0, barButtonStrips[0].Height + menuStrip.Height);
+                Application.Idle += OnFirstIdle;
                 CommandFactory.Instance.UpdateButtonStates();
             }
+        }
+
+        private void OnFirstIdle(object sender, EventArgs e)
+        {
+            Application.Idle -= OnFirstIdle;
+            Width++;
+            Width--;
         }
 
         private void projectTreeView_OutgoingPorts_AfterSelect(object sender, TreeViewEventArgs e)

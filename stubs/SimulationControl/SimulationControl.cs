@@ -73,8 +73,10 @@ namespace torneTec.Veos.Components.SimulationControl
 
     public class SimulationControl : ISimulationControl
     {
-        private static readonly string FirstLaunchMarker = Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "torneTec", "VeosPlayer", "FirstLaunchDone");
+        private static string FirstLaunchMarker
+        {
+            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "torneTec", "VeosPlayer", "FirstLaunchDone"); }
+        }
 
         private readonly object sync = new object();
         private Project project;
@@ -196,7 +198,7 @@ namespace torneTec.Veos.Components.SimulationControl
                 return false;
             }
             Project closed = project;
-            SetSimulatorState(SimState.Unloaded);
+            Unload();
             project = null;
             ProjectClosed?.Invoke(closed);
             RaiseStateChanged();
@@ -317,16 +319,25 @@ namespace torneTec.Veos.Components.SimulationControl
 
         public void ShutDown()
         {
-            SetSimulatorState(SimState.Unloaded);
+            Unload();
         }
 
         private void Opened(Project opened)
         {
-            SetSimulatorState(SimState.Unloaded);
+            Unload();
             project = opened;
             project.Changed += OnProjectChanged;
             ProjectOpened?.Invoke(project);
             RaiseStateChanged();
+        }
+
+        /// <summary>
+        /// Ends a run that is going on, then unloads the simulation.
+        /// </summary>
+        private void Unload()
+        {
+            Stop();
+            SetSimulatorState(SimState.Unloaded);
         }
 
         private void OnProjectChanged(object entity, string property)

@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using torneTec.Veos.Common.Libraries.VeosCore.ComponentFoundation;
+using torneTec.Veos.Components.VeosPlayer.Controller;
+using torneTec.Veos.Components.VeosPlayer.Gui;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace torneTec.Veos.Components.VeosPlayer.Tests
+{
+    /// <summary>
+    /// Starts the player as Program does, for a user of its own, and ends it as closing the window
+    /// does, then clears the singletons the next start builds anew.
+    /// </summary>
+    internal sealed class Player : IDisposable
+    {
+        internal static readonly string Data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
+
+        internal static string[] LastDialog = new string[0];
+
+        internal readonly string UserData = Path.Combine(Path.GetTempPath(), "VeosPlayerTests", Guid.NewGuid().ToString("N"));
+
+        internal readonly MainForm Form;
+
+        private readonly OffSimApplicationComponent application;
+
+        internal Player(string file = null, string firstLaunchAnswer = "No")
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", UserData);
+            application = ComponentContainer.Default.InitiateLifeCycleForComponent<OffSimApplicationComponent>(null, false);
+            using (Answer(firstLaunchAnswer))
+            {
+                Form = file == null ? new MainForm() : new MainForm(Path.Combine(Data, file));
+            }
+            Pump();
+        }
+
+        internal OffSimController Controller
+        {
+            get { return OffSimController.Instance; }
+        }
+
+        internal TreeView OutTree
+        {
+            get { return Form.projectTreeView_OutgoingPorts; }
+        }
+
+        internal TreeView InTree
+        {
+            get { return Form.projectTreeView_IncomingPorts; }
+        }
+
+        internal string Status
+        {
+            get { return All(Form).OfType<StatusStrip>().Single().Items[0].Text; }
+        }
+
+        internal string Time
+        {
+            get { return All(Form).OfType<StatusStrip>().Single().Items[1].Text; }
+        }
+
+        internal List<string> Messages
+        {
+            get { return All(Form).OfType<ListBox>().Single(list => list.Name == "messageList").Items.Cast<string>().ToList(); }
+        }
+
+        internal static IEnumerable<Control> All(Control root)
+        {
+            return root.Controls.Cast<Control>().SelectMany(control => new[] { control }.Concat(All(control)));
+        }
+
+        internal static IEnumerable<TreeNode> Nodes(TreeView tree)
+        {
+            return Nodes(tree.Nodes);
+        }
+
+        internal static TreeNode Node(TreeView tree, string fullPath)
+        {
+            return Nodes(tree).Single(node => node.FullPath == fullPath);
+        }
+
+        /// <summary>
+        /// Presses the button of the next modal dialog that offers it, and keeps the dialog's
+        /// button texts in LastDialog.
+        /// </summary>
+        internal static Timer Answer(string button)
+        {
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += (sender, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Modal);
+                Button answer = dialog == null ? null : All(dialog).OfType<Button>().FirstOrDefault(candidate => candidate.Text == button);
+                if (answer != null)
+                {
+                    timer.Stop();
+                    LastDialog = All(dialog).OfType<Button>().Select(candidate => candidate.Text).Reverse().ToArray();
+                    answer.PerformClick();
+                }
+            };
+            timer.Start();
+            return timer;
+        }
+
+        internal static void Pump()
+        {
+            for (int i = 0; i < 5; i++)
+            {
+                Application.DoEvents();
+            }
+        }
+
+        /// <summary>
+        /// Pumps the window's messages until the condition holds, for some seconds at most.
+        /// </summary>
+        internal static bool WaitFor(Func<bool> condition, int seconds = 5)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (!condition() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            return condition();
+        }
+
+        internal ToolStripMenuItem Menu(params string[] path)
+        {
+            ToolStripItemCollection items = All(Form).OfType<MenuStrip>().Single().Items;
+            ToolStripMenuItem item = null;
+            foreach (string text in path)
+            {
+                item = items.OfType<ToolStripMenuItem>().Single(candidate => candidate.Text == text);
+                items = item.DropDownItems;
+            }
+            return item;
+        }
+
+        /// <summary>
+        /// Raises a protected On... event method of a control, as the control does on user input.
+        /// </summary>
+        internal static void Raise(Control control, string method, EventArgs e)
+        {
+            control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { e.GetType() }, null).Invoke(control, new object[] { e });
+        }
+
+        public void Dispose()
+        {
+            using (Answer("No"))
+            {
+                Form.Close();
+            }
+            application.ShutDown();
+            OffSimController.Clear();
+            typeof(CommandFactory).GetField("factoryInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        }
+
+        private static IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes)
+        {
+            return nodes.Cast<TreeNode>().SelectMany(node => new[] { node }.Concat(Nodes(node.Nodes)));
+        }
+    }
+}
