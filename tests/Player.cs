@@ -28,11 +28,11 @@ namespace torneTec.Veos.Components.VeosPlayer.Tests
 
         private readonly OffSimApplicationComponent application;
 
-        internal Player(string file = null, string firstLaunchAnswer = "No")
+        internal Player(string file = null, params string[] firstLaunchAnswers)
         {
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", UserData);
             application = ComponentContainer.Default.InitiateLifeCycleForComponent<OffSimApplicationComponent>(null, false);
-            using (Answer(firstLaunchAnswer))
+            using (Answer(firstLaunchAnswers.Length > 0 ? firstLaunchAnswers : new[] { "No" }))
             {
                 Form = file == null ? new MainForm() : new MainForm(Path.Combine(Data, file));
             }
@@ -42,6 +42,17 @@ namespace torneTec.Veos.Components.VeosPlayer.Tests
         internal OffSimController Controller
         {
             get { return OffSimController.Instance; }
+        }
+
+        /// <summary>
+        /// A copy of a test project in this user's folder, to be changed and saved.
+        /// </summary>
+        internal string Copy(string file)
+        {
+            Directory.CreateDirectory(UserData);
+            string copy = Path.Combine(UserData, file);
+            File.Copy(Path.Combine(Data, file), copy, true);
+            return copy;
         }
 
         internal TreeView OutTree
@@ -85,25 +96,32 @@ namespace torneTec.Veos.Components.VeosPlayer.Tests
         }
 
         /// <summary>
-        /// Presses the button of the next modal dialog that offers it, and keeps the dialog's
-        /// button texts in LastDialog.
+        /// Presses, in each next modal dialog, the button of the next of the given texts; keeps the
+        /// dialog's button texts in LastDialog and lets look see the dialog first.
         /// </summary>
-        internal static Timer Answer(string button)
+        internal static Timer Answer(string[] buttons, Action<Form> look = null)
         {
             Timer timer = new Timer { Interval = 50 };
+            int next = 0;
             timer.Tick += (sender, e) =>
             {
-                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Modal);
-                Button answer = dialog == null ? null : All(dialog).OfType<Button>().FirstOrDefault(candidate => candidate.Text == button);
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Modal && form.Visible);
+                Button answer = dialog == null ? null : All(dialog).OfType<Button>().FirstOrDefault(candidate => candidate.Text == buttons[next]);
                 if (answer != null)
                 {
-                    timer.Stop();
+                    timer.Enabled = ++next < buttons.Length;
                     LastDialog = All(dialog).OfType<Button>().Select(candidate => candidate.Text).Reverse().ToArray();
+                    look?.Invoke(dialog);
                     answer.PerformClick();
                 }
             };
             timer.Start();
             return timer;
+        }
+
+        internal static Timer Answer(params string[] buttons)
+        {
+            return Answer(buttons, null);
         }
 
         internal static void Pump()
@@ -152,7 +170,10 @@ namespace torneTec.Veos.Components.VeosPlayer.Tests
         {
             using (Answer("No"))
             {
-                Form.Close();
+                if (!Form.IsDisposed)
+                {
+                    Form.Close();
+                }
             }
             application.ShutDown();
             OffSimController.Clear();

@@ -713,8 +713,9 @@ namespace torneTec.Veos.Components.VeosPlayer.Controller
                 return;
             }
 
-            // remove connection node from the current treeView
-            currentTreeView.Nodes.Remove(currentTreeNode);
+            // remove connection node from the current treeView (TreeNode.Remove also takes a node
+            // below the root off under Mono, where TreeNodeCollection.Remove only takes its own)
+            currentTreeNode.Remove();
 
             // remove connection node from the other treeView 
             if (shallRemoveVpu)
@@ -722,14 +723,14 @@ namespace torneTec.Veos.Components.VeosPlayer.Controller
                 if (correspongingVpuNodes != null && correspongingVpuNodes.Any())
                 {
                     // Only the first node found under the other tree's first root is removed.
-                    correspondingTreeView.Nodes.Remove(correspongingVpuNodes[0]);
+                    correspongingVpuNodes[0].Remove();
                 }
             }
             else
             {
                 if (correspondingTreeNode != null)
                 {
-                    correspondingTreeView.Nodes.Remove(correspondingTreeNode);
+                    correspondingTreeNode.Remove();
                 }
             }
 
