@@ -411,9 +411,9 @@ namespace torneTec.Veos.Components.VeosPlayer.Tests
                 root = root.Parent;
             }
             GridItem item = Items(root).Single(candidate => candidate.Label == label);
-            object old = item.Value;
+            grid.SelectedGridItem = item;
             item.PropertyDescriptor.SetValue(grid.SelectedObject, value);
-            Player.Raise(grid, "OnPropertyValueChanged", new PropertyValueChangedEventArgs(item, old));
+            Player.Raise(grid, "OnPropertyValueChanged", new PropertyValueChangedEventArgs(item, value));
         }
 
         /// <summary>

@@ -15,6 +15,7 @@ namespace torneTec.Veos.Components.VeosPlayer.Gui
         private TreeView clone_IncomingPorts = new TreeView();
         private TreeView clone_OutgoingPorts = new TreeView();
         private bool projectPresent;
+        private object selectedGridItemValue;
 
         private const string StopTime = "Stop time";
         private const string SingleStepTime = "Single step time";
@@ -386,6 +387,7 @@ namespace torneTec.Veos.Components.VeosPlayer.Gui
             projectTreeView_IncomingPorts.MouseUp += TreeViewMouseUp;
             projectTreeView_IncomingPorts.KeyUp += MainForm_KeyUp;
             projectTreeView_OutgoingPorts.KeyUp += MainForm_KeyUp;
+            propertyGrid.SelectedGridItemChanged += (sender, e) => selectedGridItemValue = e.NewSelection == null ? null : e.NewSelection.Value;
         }
 
 
@@ -613,6 +615,9 @@ namespace torneTec.Veos.Components.VeosPlayer.Gui
             {
                 return;
             }
+            // Mono hands the new value as OldValue; the old one is the value the row had when it
+            // was selected or last changed.
+            e = new PropertyValueChangedEventArgs(e.ChangedItem, selectedGridItemValue);
 
             // The match is on the displayed property label, so these constants must stay equal to
             // the display names of the edited properties.
@@ -681,6 +686,7 @@ namespace torneTec.Veos.Components.VeosPlayer.Gui
                     }
                     break;
             }
+            selectedGridItemValue = e.ChangedItem.Value;
 
         }
 

@@ -18,13 +18,14 @@ namespace torneTec.Veos.Components.VeosPlayer.Utilities
         internal static void ShowContents()
         {
             String rootPath = "";
-            // Rebuild the help file path without its "Online" segments
+            // Rebuild the help file path without its "Online" segments, joined with the system's
+            // separator so that the working directory below also exists under Mono
             String[] paths = torneTec.Veos.Libraries.EnvironmentManager.EnvironmentManager.Instance.ApplicationEnvironment.GetHelpFilePath().Split('\\');
             foreach (String elem in paths)
             {
                 if (elem != "Online" )
                 {
-                    rootPath += elem + "\\";
+                    rootPath += elem + Path.DirectorySeparatorChar;
                 }
             }
             string helpDeskPath = Path.Combine(rootPath, "torneTecHelpDesk.exe");
