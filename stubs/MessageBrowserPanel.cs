@@ -3,7 +3,6 @@
 // catalogue: a row shows the module, its numbers, the code and the parameters.
 using System;
 using System.IO;
-using System.Linq;
 using System.Windows.Forms;
 using torneTec.Veos.Common.Libraries.VeosCore.ComponentFoundation;
 using torneTec.Veos.Common.Libraries.VeosTypes;
