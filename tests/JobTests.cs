@@ -81,18 +81,21 @@ namespace torneTec.Veos.Components.VeosPlayer.Tests
         }
 
         [Fact]
-        public void CloseWithChangesAsksAndClearsTheTrees()
+        public void CloseWithChangesAsksSavesAnUntitledProjectUnderANameAndClearsTheTrees()
         {
-            using (Player player = new Player("Demo.osa"))
+            using (Player player = new Player())
             {
+                string file = Path.Combine(player.UserData, "Closed.osa");
+                player.Menu("File", "New").PerformClick();
                 Set(player.Controller.CurrentProject.ProjectConfiguration, "StopTime", 5.0);
 
-                using (Player.Answer("No"))
+                using (Player.SaveAs(file, "Save"))
                 {
                     player.Menu("File", "Close").PerformClick();
                 }
 
-                Assert.Equal(new[] { "Save", "No", "Cancel" }, Player.LastDialog);
+                Assert.Equal(new[] { "Save", "No", "Cancel" }, Player.Dialogs[0]);
+                Assert.Contains("StopTime=\"5\"", File.ReadAllText(file));
                 Assert.Empty(player.OutTree.Nodes);
                 Assert.Empty(player.InTree.Nodes);
                 Assert.Equal("VEOS Player", player.Form.Text);
@@ -247,14 +250,22 @@ namespace torneTec.Veos.Components.VeosPlayer.Tests
         }
 
         [Fact]
-        public void OnlyConfigurableHidesTheBusList()
+        public void OnlyConfigurableHidesTheBusListAndWhatCannotBeChanged()
         {
             using (Player player = new Player("Demo.osa"))
             {
+                player.OutTree.SelectedNode = Player.Node(player.OutTree, "Demo\\Plant");
                 player.Menu("File", "Only Configurable").PerformClick();
 
                 Assert.DoesNotContain(player.OutTree.Nodes[0].Nodes.Cast<TreeNode>(), node => node.Text == "Buses");
                 Assert.NotNull(Player.Node(player.OutTree, PlantSpeedOut));
+                player.OutTree.SelectedNode = Player.Node(player.OutTree, "Demo\\Plant");
+                Assert.Equal(new[] { "COM port ID", "Timer drift", "Timer offset" }, GridLabels(player));
+
+                player.Menu("File", "Only Configurable").PerformClick();
+                player.OutTree.SelectedNode = Player.Node(player.OutTree, "Demo\\Plant");
+                Assert.Contains("Id", GridLabels(player));
+                Assert.Contains("VpuPorts", GridLabels(player));
             }
         }
 
@@ -373,16 +384,19 @@ namespace torneTec.Veos.Components.VeosPlayer.Tests
         [Fact]
         public void ExitAsksToSaveThenShutsDown()
         {
-            using (Player player = new Player("Demo.osa"))
+            using (Player player = new Player())
             {
+                string file = Path.Combine(player.UserData, "Exited.osa");
+                player.Menu("File", "New").PerformClick();
                 Set(player.Controller.CurrentProject.ProjectConfiguration, "StopTime", 5.0);
 
-                using (Player.Answer("No"))
+                using (Player.SaveAs(file, "Save"))
                 {
                     player.Menu("File", "Exit").PerformClick();
                 }
 
-                Assert.Equal(new[] { "Save", "No", "Cancel" }, Player.LastDialog);
+                Assert.Equal(new[] { "Save", "No", "Cancel" }, Player.Dialogs[0]);
+                Assert.Contains("StopTime=\"5\"", File.ReadAllText(file));
                 Assert.True(player.Form.IsDisposed);
                 Assert.Null(player.Controller.CurrentProject);
                 Assert.Equal("Unloaded", player.Controller.SimulatorState);
@@ -400,20 +414,24 @@ namespace torneTec.Veos.Components.VeosPlayer.Tests
         }
 
         /// <summary>
-        /// Changes a property in the property grid as a user does, by its shown label.
+        /// Changes a property in the property grid as a user does, by its shown label: its row is
+        /// selected first unless the grid has it selected already.
         /// </summary>
         internal static void Edit(Player player, string label, object value)
         {
             PropertyGrid grid = Player.All(player.Form).OfType<PropertyGrid>().Single();
-            GridItem root = grid.SelectedGridItem;
-            while (root.Parent != null)
+            GridItem item = GridItems(grid).Single(candidate => candidate.Label == label);
+            if (grid.SelectedGridItem.Label != label)
             {
-                root = root.Parent;
+                grid.SelectedGridItem = item;
             }
-            GridItem item = Items(root).Single(candidate => candidate.Label == label);
-            grid.SelectedGridItem = item;
             item.PropertyDescriptor.SetValue(grid.SelectedObject, value);
             Player.Raise(grid, "OnPropertyValueChanged", new PropertyValueChangedEventArgs(item, value));
+        }
+
+        private static string[] GridLabels(Player player)
+        {
+            return GridItems(Player.All(player.Form).OfType<PropertyGrid>().Single()).Where(item => item.GridItemType == GridItemType.Property).Select(item => item.Label).ToArray();
         }
 
         /// <summary>
@@ -436,6 +454,16 @@ namespace torneTec.Veos.Components.VeosPlayer.Tests
         {
             box.Text = text;
             Player.Raise(box, "OnKeyUp", new KeyEventArgs(Keys.Return));
+        }
+
+        private static System.Collections.Generic.IEnumerable<GridItem> GridItems(PropertyGrid grid)
+        {
+            GridItem root = grid.SelectedGridItem;
+            while (root.Parent != null)
+            {
+                root = root.Parent;
+            }
+            return Items(root);
         }
 
         private static System.Collections.Generic.IEnumerable<GridItem> Items(GridItem item)

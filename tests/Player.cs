@@ -20,7 +20,7 @@ namespace torneTec.Veos.Components.VeosPlayer.Tests
     {
         internal static readonly string Data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
 
-        internal static string[] LastDialog = new string[0];
+        internal static List<string[]> Dialogs = new List<string[]>();
 
         internal readonly string UserData = Path.Combine(Path.GetTempPath(), "VeosPlayerTests", Guid.NewGuid().ToString("N"));
 
@@ -96,21 +96,24 @@ namespace torneTec.Veos.Components.VeosPlayer.Tests
         }
 
         /// <summary>
-        /// Presses, in each next modal dialog, the button of the next of the given texts; keeps the
-        /// dialog's button texts in LastDialog and lets look see the dialog first.
+        /// Presses, in each next modal dialog, the button of the next of the given texts; keeps each
+        /// dialog's button texts in Dialogs and lets look see the dialog first.
         /// </summary>
         internal static Timer Answer(string[] buttons, Action<Form> look = null)
         {
             Timer timer = new Timer { Interval = 50 };
             int next = 0;
+            Form answered = null;
+            Dialogs.Clear();
             timer.Tick += (sender, e) =>
             {
-                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Modal && form.Visible);
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Modal && form.Visible && form != answered);
                 Button answer = dialog == null ? null : All(dialog).OfType<Button>().FirstOrDefault(candidate => candidate.Text == buttons[next]);
                 if (answer != null)
                 {
                     timer.Enabled = ++next < buttons.Length;
-                    LastDialog = All(dialog).OfType<Button>().Select(candidate => candidate.Text).Reverse().ToArray();
+                    answered = dialog;
+                    Dialogs.Add(All(dialog).OfType<Button>().Select(candidate => candidate.Text).Reverse().ToArray());
                     look?.Invoke(dialog);
                     answer.PerformClick();
                 }
@@ -122,6 +125,20 @@ namespace torneTec.Veos.Components.VeosPlayer.Tests
         internal static Timer Answer(params string[] buttons)
         {
             return Answer(buttons, null);
+        }
+
+        /// <summary>
+        /// Answers the given dialogs, then types the file into the save dialog that follows and saves.
+        /// </summary>
+        internal static Timer SaveAs(string file, params string[] buttons)
+        {
+            return Answer(buttons.Concat(new[] { "Save" }).ToArray(), dialog =>
+            {
+                foreach (ComboBox name in All(dialog).OfType<ComboBox>().Where(box => box.GetType() == typeof(ComboBox) && box.DropDownStyle == ComboBoxStyle.DropDown))
+                {
+                    name.Text = file;
+                }
+            });
         }
 
         internal static void Pump()

@@ -51,13 +51,13 @@ namespace torneTec.Veos.Components.VeosPlayer.Tests
         {
             var cases = new[]
             {
-                ("Demo\\Configuration", "Stop time", "StopTime", (object)(-1.0), (object)20.0, "1012"),
-                ("Demo\\Configuration", "Single step time", "SingleStepTime", double.PositiveInfinity, 0.5, "1013"),
-                ("Demo\\Configuration", "Break time", "BreakTime", -1.0, 2.0, "1014"),
-                ("Demo\\Configuration", "Real time acc. fact.", "RealTimeAccFact", double.NaN, 2.0, "1015"),
-                ("Demo\\Plant", "COM port ID", "ComPortId", 100u, 99u, "1016"),
+                ("Demo\\Plant", "COM port ID", "ComPortId", (object)100u, (object)99u, "1016"),
                 ("Demo\\Plant", "Timer drift", "TimerDrift", -0.5, 0.5, "1017"),
                 ("Demo\\Plant", "Timer offset", "TimerOffset", -0.5, 0.5, "1018"),
+                ("Demo\\Configuration", "Break time", "BreakTime", -1.0, 2.0, "1014"),
+                ("Demo\\Configuration", "Stop time", "StopTime", -1.0, 20.0, "1012"),
+                ("Demo\\Configuration", "Single step time", "SingleStepTime", double.PositiveInfinity, 0.5, "1013"),
+                ("Demo\\Configuration", "Real time acc. fact.", "RealTimeAccFact", double.NaN, 2.0, "1015"),
             };
             using (Player player = new Player("Demo.osa"))
             {
@@ -119,10 +119,11 @@ namespace torneTec.Veos.Components.VeosPlayer.Tests
                 Assert.Equal("Untitled", player.OutTree.Nodes[0].Text);
 
                 JobTests.Set(player.Controller.CurrentProject.ProjectConfiguration, "StopTime", 7.0);
-                using (Player.Answer("Save"))
+                using (Player.Answer("Save", "Cancel"))
                 {
                     Assert.False(player.Controller.Close(false));
                 }
+                Assert.Equal(2, Player.Dialogs.Count);
                 Assert.Equal("Untitled", player.OutTree.Nodes[0].Text);
             }
         }

@@ -339,7 +339,9 @@ namespace torneTec.Veos.Components.VeosPlayer.Gui
             }
 
             // A null object clears the grid, which happens when nothing is selected or the node
-            // carries a string tag.
+            // carries a string tag. Mono ignores the object already shown, where .NET Framework
+            // reads its rows anew (browsable and Only Configurable change them): it is cleared first.
+            propertyGrid.SelectedObject = null;
             propertyGrid.SelectedObject = selectedObject;
         }
 
@@ -388,6 +390,8 @@ namespace torneTec.Veos.Components.VeosPlayer.Gui
             projectTreeView_IncomingPorts.KeyUp += MainForm_KeyUp;
             projectTreeView_OutgoingPorts.KeyUp += MainForm_KeyUp;
             propertyGrid.SelectedGridItemChanged += (sender, e) => selectedGridItemValue = e.NewSelection == null ? null : e.NewSelection.Value;
+            // Mono selects the first row of a newly selected object without reporting it.
+            propertyGrid.SelectedObjectsChanged += (sender, e) => selectedGridItemValue = propertyGrid.SelectedGridItem == null ? null : propertyGrid.SelectedGridItem.Value;
         }
 
 
@@ -616,7 +620,7 @@ namespace torneTec.Veos.Components.VeosPlayer.Gui
                 return;
             }
             // Mono hands the new value as OldValue; the old one is the value the row had when it
-            // was selected or last changed.
+            // was selected (a row Mono selects with a new object included) or last changed.
             e = new PropertyValueChangedEventArgs(e.ChangedItem, selectedGridItemValue);
 
             // The match is on the displayed property label, so these constants must stay equal to

@@ -76,7 +76,8 @@ namespace torneTec.Veos.Components.SimulationControl.Entities
     }
 
     /// <summary>
-    /// Base of every entity. While not browsable, the property grid finds no property on it.
+    /// Base of every entity. While not browsable, the property grid finds no property on it; while
+    /// its project hides read-only properties, only those that can be changed.
     /// </summary>
     public abstract class Entity : IEntity, ICustomTypeDescriptor
     {
@@ -121,7 +122,8 @@ namespace torneTec.Veos.Components.SimulationControl.Entities
 
         PropertyDescriptorCollection ICustomTypeDescriptor.GetProperties(Attribute[] attributes)
         {
-            return browsable ? TypeDescriptor.GetProperties(this, attributes, true) : PropertyDescriptorCollection.Empty;
+            PropertyDescriptorCollection properties = browsable ? TypeDescriptor.GetProperties(this, attributes, true) : PropertyDescriptorCollection.Empty;
+            return Project.HideReadonlyProperties ? new PropertyDescriptorCollection(properties.Cast<PropertyDescriptor>().Where(property => !property.IsReadOnly).ToArray()) : properties;
         }
     }
 
@@ -167,6 +169,8 @@ namespace torneTec.Veos.Components.SimulationControl.Entities
         public string SystemFile { get; set; }
 
         internal bool IsDirty { get; set; }
+
+        internal bool HideReadonlyProperties { get; set; }
 
         internal ProjectConfiguration Configuration { get; }
 

@@ -7,6 +7,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using torneTec.Veos.Common.Libraries.VeosCore.ComponentFoundation;
 using torneTec.Veos.Common.Libraries.VeosTypes;
 using torneTec.Veos.Common.Libraries.WcfTypes;
@@ -84,6 +85,7 @@ namespace torneTec.Veos.Components.SimulationControl
         private int runs;
         private double simulationTime;
         private bool breakDone;
+        private bool hideReadonlyProperties;
 
         public event EntityPropertyChangedEventHandler ProjectChanged;
         public event SubmitMessageHandler SubmitMessage;
@@ -101,9 +103,24 @@ namespace torneTec.Veos.Components.SimulationControl
         public event Action<object> SimulationEntering;
 
         public bool Visible { get; set; }
-        public bool HideReadonlyProperties { get; set; }
         public bool ExportVariableDescriptionFilesAfterSaving { get; set; }
         public bool IsBatchModeActive { get; set; }
+
+        /// <summary>
+        /// Kept by the open project and handed to each project opened.
+        /// </summary>
+        public bool HideReadonlyProperties
+        {
+            get { return hideReadonlyProperties; }
+            set
+            {
+                hideReadonlyProperties = value;
+                if (project != null)
+                {
+                    project.HideReadonlyProperties = value;
+                }
+            }
+        }
 
         /// <summary>
         /// True until this user has run the program once; clearing it writes the marker and tells
@@ -184,8 +201,8 @@ namespace torneTec.Veos.Components.SimulationControl
         }
 
         /// <summary>
-        /// Without discarding, the project is saved to its file first; with no file yet it stays
-        /// open and false is returned.
+        /// Without discarding, the project is saved to its file first, one asked for when it has
+        /// none yet; when that is cancelled or the save fails it stays open and false is returned.
         /// </summary>
         public bool Close(bool discardChanges)
         {
@@ -193,7 +210,15 @@ namespace torneTec.Veos.Components.SimulationControl
             {
                 return true;
             }
-            if (!discardChanges && (string.IsNullOrEmpty(project.SystemFile) || !Save(project.SystemFile)))
+            string file = project.SystemFile;
+            if (!discardChanges && string.IsNullOrEmpty(file))
+            {
+                using (SaveFileDialog dialog = new SaveFileDialog { Filter = "OSA files (*.osa)|*.osa" })
+                {
+                    file = dialog.ShowDialog() == DialogResult.OK ? dialog.FileName : null;
+                }
+            }
+            if (!discardChanges && (file == null || !Save(file)))
             {
                 return false;
             }
@@ -326,6 +351,7 @@ namespace torneTec.Veos.Components.SimulationControl
         {
             Unload();
             project = opened;
+            project.HideReadonlyProperties = hideReadonlyProperties;
             project.Changed += OnProjectChanged;
             ProjectOpened?.Invoke(project);
             RaiseStateChanged();
