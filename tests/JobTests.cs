@@ -189,9 +189,11 @@ namespace torneTec.Veos.Components.VeosPlayer.Tests
                 connection.EnsureVisible();
                 player.Form.TreeViewMouseUp(player.OutTree, new MouseEventArgs(MouseButtons.Left, 1, connection.Bounds.X + 2, connection.Bounds.Y + 2, 0));
 
-                Assert.Equal(Color.LightSkyBlue, connection.BackColor);
-                Assert.Equal(Color.LightSkyBlue, Player.Node(player.InTree, "Controller\\Incoming VPU Ports\\Speed\\Speed (VPU: Plant)").BackColor);
-                Assert.Equal(player.OutTree.BackColor, Player.Node(player.OutTree, PlantSpeedOut).BackColor);
+                TreeNode twin = Player.Node(player.InTree, "Controller\\Incoming VPU Ports\\Speed\\Speed (VPU: Plant)");
+                Assert.Same(twin, player.InTree.SelectedNode);
+                Assert.Equal(Color.LightSkyBlue.ToArgb(), Painted(player.OutTree, connection).ToArgb());
+                Assert.Equal(Color.LightSkyBlue.ToArgb(), Painted(player.InTree, twin).ToArgb());
+                Assert.Equal(player.OutTree.BackColor.ToArgb(), Painted(player.OutTree, Player.Node(player.OutTree, PlantSpeedOut)).ToArgb());
             }
         }
 
@@ -427,6 +429,18 @@ namespace torneTec.Veos.Components.VeosPlayer.Tests
             }
             item.PropertyDescriptor.SetValue(grid.SelectedObject, value);
             Player.Raise(grid, "OnPropertyValueChanged", new PropertyValueChangedEventArgs(item, value));
+        }
+
+        /// <summary>
+        /// The colour the tree paints at the right end of the node, where its text has ended.
+        /// </summary>
+        private static Color Painted(TreeView tree, TreeNode node)
+        {
+            using (Bitmap bitmap = new Bitmap(tree.Width, tree.Height))
+            {
+                tree.DrawToBitmap(bitmap, new Rectangle(0, 0, tree.Width, tree.Height));
+                return bitmap.GetPixel(node.Bounds.Right - 1, node.Bounds.Top + 1);
+            }
         }
 
         private static string[] GridLabels(Player player)

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Windows.Forms;
 using torneTec.Veos.Components.SimulationControl.Entities;
 using torneTec.Veos.Components.SimulationControl.States;
@@ -389,11 +390,37 @@ namespace torneTec.Veos.Components.VeosPlayer.Gui
             projectTreeView_IncomingPorts.MouseUp += TreeViewMouseUp;
             projectTreeView_IncomingPorts.KeyUp += MainForm_KeyUp;
             projectTreeView_OutgoingPorts.KeyUp += MainForm_KeyUp;
+            // Mono paints the selected node of an unfocused tree in the tree's colours, so a
+            // highlighted connection's twin vanished; under Mono the trees draw the nodes' text
+            // themselves, as .NET Framework does.
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                projectTreeView_OutgoingPorts.DrawMode = projectTreeView_IncomingPorts.DrawMode = TreeViewDrawMode.OwnerDrawText;
+                projectTreeView_OutgoingPorts.DrawNode += TreeViewDrawNode;
+                projectTreeView_IncomingPorts.DrawNode += TreeViewDrawNode;
+            }
             propertyGrid.SelectedGridItemChanged += (sender, e) => selectedGridItemValue = e.NewSelection == null ? null : e.NewSelection.Value;
             // Mono selects the first row of a newly selected object without reporting it.
             propertyGrid.SelectedObjectsChanged += (sender, e) => selectedGridItemValue = propertyGrid.SelectedGridItem == null ? null : propertyGrid.SelectedGridItem.Value;
         }
 
+
+        /// <summary>
+        /// Draws a node's text in the node's own colours, or highlighted while it is the selected
+        /// node of the focused tree.
+        /// </summary>
+        private static void TreeViewDrawNode(object sender, DrawTreeNodeEventArgs e)
+        {
+            TreeView treeView = (TreeView)sender;
+            bool highlighted = treeView.Focused && e.Node.IsSelected;
+            Color back = highlighted ? SystemColors.Highlight : e.Node.BackColor.IsEmpty ? treeView.BackColor : e.Node.BackColor;
+            Color fore = highlighted ? SystemColors.HighlightText : e.Node.ForeColor.IsEmpty ? treeView.ForeColor : e.Node.ForeColor;
+            using (Brush brush = new SolidBrush(back))
+            {
+                e.Graphics.FillRectangle(brush, e.Bounds);
+            }
+            TextRenderer.DrawText(e.Graphics, e.Node.Text, e.Node.NodeFont ?? treeView.Font, e.Bounds, fore, TextFormatFlags.VerticalCenter);
+        }
 
         private void OnCollapseAllMenuItemClicked(object sender, EventArgs eventArgs)
         {
