@@ -85,17 +85,8 @@ namespace torneTec.Veos.Components.VeosPlayer.Tests
         {
             using (Player player = new Player())
             {
-                string file = Path.Combine(player.UserData, "Closed.osa");
-                player.Menu("File", "New").PerformClick();
-                Set(player.Controller.CurrentProject.ProjectConfiguration, "StopTime", 5.0);
+                SaveAChangedUntitledProjectOn(player, "Close");
 
-                using (Player.SaveAs(file, "Save"))
-                {
-                    player.Menu("File", "Close").PerformClick();
-                }
-
-                Assert.Equal(new[] { "Save", "No", "Cancel" }, Player.Dialogs[0]);
-                Assert.Contains("StopTime=\"5\"", File.ReadAllText(file));
                 Assert.Empty(player.OutTree.Nodes);
                 Assert.Empty(player.InTree.Nodes);
                 Assert.Equal("VEOS Player", player.Form.Text);
@@ -388,21 +379,31 @@ namespace torneTec.Veos.Components.VeosPlayer.Tests
         {
             using (Player player = new Player())
             {
-                string file = Path.Combine(player.UserData, "Exited.osa");
-                player.Menu("File", "New").PerformClick();
-                Set(player.Controller.CurrentProject.ProjectConfiguration, "StopTime", 5.0);
+                SaveAChangedUntitledProjectOn(player, "Exit");
 
-                using (Player.SaveAs(file, "Save"))
-                {
-                    player.Menu("File", "Exit").PerformClick();
-                }
-
-                Assert.Equal(new[] { "Save", "No", "Cancel" }, Player.Dialogs[0]);
-                Assert.Contains("StopTime=\"5\"", File.ReadAllText(file));
                 Assert.True(player.Form.IsDisposed);
                 Assert.Null(player.Controller.CurrentProject);
                 Assert.Equal("Unloaded", player.Controller.SimulatorState);
             }
+        }
+
+        /// <summary>
+        /// Changes a new project, clicks the File menu's item and answers Save, then a file name;
+        /// the question asked and the file written are checked.
+        /// </summary>
+        private static void SaveAChangedUntitledProjectOn(Player player, string item)
+        {
+            string file = Path.Combine(player.UserData, item + ".osa");
+            player.Menu("File", "New").PerformClick();
+            Set(player.Controller.CurrentProject.ProjectConfiguration, "StopTime", 5.0);
+
+            using (Player.SaveAs(file, "Save"))
+            {
+                player.Menu("File", item).PerformClick();
+            }
+
+            Assert.Equal(new[] { "Save", "No", "Cancel" }, Player.Dialogs[0]);
+            Assert.Contains("StopTime=\"5\"", File.ReadAllText(file));
         }
 
         internal static void Set(object entity, string property, object value)

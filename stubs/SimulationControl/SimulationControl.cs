@@ -210,17 +210,20 @@ namespace torneTec.Veos.Components.SimulationControl
             {
                 return true;
             }
-            string file = project.SystemFile;
-            if (!discardChanges && string.IsNullOrEmpty(file))
+            if (!discardChanges)
             {
-                using (SaveFileDialog dialog = new SaveFileDialog { Filter = "OSA files (*.osa)|*.osa" })
+                string file = project.SystemFile;
+                if (string.IsNullOrEmpty(file))
                 {
-                    file = dialog.ShowDialog() == DialogResult.OK ? dialog.FileName : null;
+                    using (SaveFileDialog dialog = new SaveFileDialog { Filter = "OSA files (*.osa)|*.osa" })
+                    {
+                        file = dialog.ShowDialog() == DialogResult.OK ? dialog.FileName : null;
+                    }
                 }
-            }
-            if (!discardChanges && (file == null || !Save(file)))
-            {
-                return false;
+                if (file == null || !Save(file))
+                {
+                    return false;
+                }
             }
             Project closed = project;
             Unload();
