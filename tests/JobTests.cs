@@ -168,6 +168,16 @@ namespace torneTec.Veos.Components.VeosPlayer.Tests
                 Assert.Equal(new[] { "Controller" }, player.Controller.CurrentProject.Vpus.Select(vpu => vpu.Name));
                 Assert.True(Player.WaitFor(() => !Player.Nodes(player.OutTree).Any(node => node.Text == "Plant")));
                 Assert.Equal(new[] { "Controller" }, player.InTree.Nodes.Cast<TreeNode>().Select(node => node.Text));
+
+                // A unit that is not the incoming tree's first goes from it at once too
+                using (Player.Answer("No"))
+                {
+                    player.Controller.Load(Path.Combine(Player.Data, "Import.osa"));
+                }
+                player.OutTree.SelectedNode = Player.Node(player.OutTree, "Parts\\Logger");
+                Player.Raise(player.OutTree, "OnKeyUp", new KeyEventArgs(Keys.Control | Keys.Delete));
+
+                Assert.Equal(new[] { "Plant", "Monitor" }, player.InTree.Nodes.Cast<TreeNode>().Select(node => node.Text));
             }
         }
 

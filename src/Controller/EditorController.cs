@@ -722,7 +722,7 @@ namespace torneTec.Veos.Components.VeosPlayer.Controller
             {
                 if (correspongingVpuNodes != null && correspongingVpuNodes.Any())
                 {
-                    // Only the first node found under the other tree's first root is removed.
+                    // Only the first unit node found in the other tree is removed.
                     correspongingVpuNodes[0].Remove();
                 }
             }
@@ -769,9 +769,10 @@ namespace torneTec.Veos.Components.VeosPlayer.Controller
             {
                 if (treeViewCorresponding.Nodes.Count > 0)
                 {
-                    // Searches only below the first root node of the tree; returns null when the
-                    // tree is empty.
-                    TreeNode[] correspondingNode = treeViewCorresponding.Nodes[0].Nodes.Find(findName, true);
+                    // Searches all levels, where only unit nodes count, so that units at the root
+                    // (incoming tree) and below the project node (outgoing tree) are both found;
+                    // returns null when the tree is empty.
+                    TreeNode[] correspondingNode = treeViewCorresponding.Nodes.Find(findName, true).Where(node => node.Tag is IVpuEntity).ToArray();
 
                     return correspondingNode;
                 }
