@@ -182,11 +182,13 @@ namespace torneTec.Veos.Components.VeosPlayer.Tests
                 {
                     File.WriteAllText(Path.Combine(source, file), file);
                 }
-                File.WriteAllText(Path.Combine(destination, "old.zip"), "old");
+                File.WriteAllText(Path.Combine(destination, "a.zip"), "old");
+                File.WriteAllText(Path.Combine(destination, "own.osa"), "own");
 
                 Invoke("CopyDirectory", source, destination);
 
-                Assert.Equal(new[] { "a.zip" }, Directory.GetFiles(destination).Select(Path.GetFileName));
+                Assert.Equal(new[] { "a.zip", "own.osa" }, Directory.GetFiles(destination).Select(Path.GetFileName).OrderBy(name => name));
+                Assert.Equal("a.zip", File.ReadAllText(Path.Combine(destination, "a.zip")));
                 Assert.Empty(Directory.GetDirectories(destination));
 
                 Invoke("CopyDemoFilesRun", Path.Combine(destination, "a.zip"));

@@ -1224,16 +1224,16 @@ namespace torneTec.Veos.Components.VeosPlayer.Gui
         /// <param name="destPath">The dest path.</param>
         private void CopyDirectory(string sourcePath, string destPath)
         {
-            // When the destination already exists, the files at its top level are deleted first.
-            // Subfolders are kept. This lets File.Copy below, which does not overwrite, succeed on
-            // a repeated copy.
+            // When the destination already exists, the earlier copies of the archives copied below
+            // are deleted first; the user's own files and subfolders are kept. This lets File.Copy
+            // below, which does not overwrite, succeed on a repeated copy.
             if (!Directory.Exists(destPath))
             {
                 Directory.CreateDirectory(destPath);
             }
             else
             {
-                Array.ForEach(Directory.GetFiles(destPath), File.Delete);
+                Array.ForEach(Directory.GetFiles(sourcePath).Where(file => file.EndsWith(".zip")).ToArray(), file => File.Delete(Path.Combine(destPath, Path.GetFileName(file))));
             }
 
             foreach (string fileSourcePath in Directory.GetFiles(sourcePath))
