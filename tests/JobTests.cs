@@ -217,6 +217,16 @@ namespace torneTec.Veos.Components.VeosPlayer.Tests
 
                 Assert.Equal(new[] { "Speed", "Wheels(4)" }, Player.Node(player.OutTree, "Demo\\Plant\\Outgoing VPU Ports").Nodes.Cast<TreeNode>().Select(node => node.Text));
                 Assert.Equal(new[] { "Speed", "Wheels(4)", "Gears(3)", "Brake" }, Player.Node(player.InTree, "Controller\\Incoming VPU Ports").Nodes.Cast<TreeNode>().Select(node => node.Text));
+
+                // A filter still set when the project closes brings none of its trees back
+                Filter(player.Form.textBoxOutPortsFilter, "Whe");
+                Filter(player.Form.textBoxInPortsFilter, "Br");
+                player.Menu("File", "Close").PerformClick();
+                Filter(player.Form.textBoxOutPortsFilter, string.Empty);
+                Filter(player.Form.textBoxInPortsFilter, "Sp");
+
+                Assert.Empty(player.OutTree.Nodes);
+                Assert.Empty(player.InTree.Nodes);
             }
         }
 

@@ -202,6 +202,8 @@ namespace torneTec.Veos.Components.VeosPlayer.Gui
 
         private void OnControllerProjectClosed(object sender)
         {
+            // The filters' snapshots hold the closed project's trees, so no filter stays active
+            filter_IncomingPorts = filter_OutgoingPorts = false;
             ClearTree();
             UpdatePropertyGridViewOutgoingPorts();
         }
