@@ -54,24 +54,29 @@ namespace torneTec.Veos.Components.VeosPlayer.Controller
         {
             if (isRunning)
             {
+                // Cleared first, so that a status text a timer callback has still to show is
+                // dropped and can't replace the summary below.
+                isRunning = false;
+
                 // Real time is measured from the moment Start ran, e.g. Start at 10:00:00.000 and
                 // Stop at 10:00:02.500 gives 2.500 s.
                 TimeSpan elapsed = DateTime.Now.Subtract(start);
 
-                // Fixing the thread culture keeps "." as the decimal separator in the "0.000"
-                // format, so 1.5 s shows as "1.500" whatever the user's locale.
+                // Fixing the thread culture while formatting keeps "." as the decimal separator in
+                // the "0.000" format, so 1.5 s shows as "1.500" whatever the user's locale; the
+                // caller's culture is put back afterwards.
+                CultureInfo culture = Thread.CurrentThread.CurrentCulture;
                 Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
                 string timeValues = "Simulated time (s): "
                      + string.Format("{0:0.000}", OffSimController.Instance.SimulationTime);
 
                 timeValues += ",  Elapsed real time (s): "
                         + string.Format("{0:0.000}", elapsed.TotalSeconds) + "";
+                Thread.CurrentThread.CurrentCulture = culture;
 
                 MainForm.Instance.SetTime(timeValues);
 
                 timer.Dispose();
-
-                isRunning = false;
             }
         }
 
@@ -91,7 +96,8 @@ namespace torneTec.Veos.Components.VeosPlayer.Controller
             Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
             string timeValues = "Simulation time (s): "
                  + string.Format("{0:0.000}", OffSimController.Instance.SimulationTime);
-            MainForm.Instance.SetTime(timeValues);
+            // Shown only if Stop has not run by the time the user interface thread takes it
+            MainForm.Instance.UglyInvoke(() => { if (isRunning) MainForm.Instance.SetTime(timeValues); });
         }
 
         #endregion
