@@ -1038,6 +1038,17 @@ namespace torneTec.Veos.Components.VeosPlayer.Controller
             this.simulationControl.SimulationPaused -= this.OnSimulationPaused;
             this.simulationControl.SimulationResumedFromPause -= this.OnSimulationResumedFromPause;
             this.simulationControl.SimulationCompleted -= this.OnSimulationCompleted;
+            this.simulationControl.SimulationCompleted -= this.OnSimulationStateChanged;
+            this.simulationControl.SimulationPaused -= this.OnSimulationStateChanged;
+            this.simulationControl.SimulationResumedFromPause -= this.OnSimulationStateChanged;
+            this.simulationControl.SimulationStarted -= this.OnSimulationStateChanged;
+            this.simulationControl.ConnectionStateChanged -= this.OnConnectionStateChanged;
+            this.simulationControl.FirstRunDetected -= this.InvokeFirstLaunchDetected;
+            this.simulationControl.ConnectionLost -= this.OnConnectionLost;
+            this.simulationControl.ProjectClosed -= this.OnProjectClosed;
+            this.simulationControl.ProjectOpened -= this.OnProjectOpened;
+            this.simulationControl.ProjectSaved -= this.OnProjectSaved;
+            this.simulationControl.SimulationEntering -= this.OnSimulationEntering;
         }
 
         /// <summary>
