@@ -37,8 +37,8 @@ namespace torneTec.Veos.Components.VeosPlayer.Utilities
                 UseShellExecute = false,
                 WorkingDirectory = rootPath
             };
-            // A launch failure is only written to the console; the user sees nothing beyond any
-            // error dialog the system shows.
+            // A launch failure is written to the console and shown as a FileOpenFailed message
+            // with the help desk's path.
             try
             {
                 System.Diagnostics.Process.Start(helpdeskStartInfo);
@@ -46,6 +46,7 @@ namespace torneTec.Veos.Components.VeosPlayer.Utilities
             catch(Exception exp)
             {
                 Console.WriteLine(exp.Message + helpdeskStartInfo.FileName);
+                OffSimApplicationComponent.MessageBrowserPanel.SubmitDisplay(new FileOpenFailedMessage(helpDeskPath, OffSimApplicationComponent.MessageBrowserPanel.EncodeParameterLinkInfo("url", helpDeskPath)));
             }
         }
 
