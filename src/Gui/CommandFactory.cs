@@ -215,6 +215,7 @@ namespace torneTec.Veos.Components.VeosPlayer.Gui
             OffSimController.Instance.FirstLaunchDetected -= this.OnFirstLaunch;
 
             this.RefreshTimer.Tick -= RefreshTimerEvent;
+            this.RefreshTimer.Dispose();
         }
 
 
@@ -574,6 +575,7 @@ namespace torneTec.Veos.Components.VeosPlayer.Gui
         {
             AboutForm aboutForm = new AboutForm();
             aboutForm.ShowDialog();
+            aboutForm.Dispose();
         }
 
         /// <summary>
@@ -979,6 +981,7 @@ namespace torneTec.Veos.Components.VeosPlayer.Gui
             {
                 OffSimController.Instance.Save(saveFileDialog.FileName);
             }
+            saveFileDialog.Dispose();
         }
 
         /// <summary>
