@@ -302,6 +302,7 @@ namespace torneTec.Veos.Components.VeosPlayer.TreeNodes
             }
 
             treeView.Nodes.Clear();
+            treeView.ImageList?.Dispose();
             treeView.ImageList = null;
 
             IEnumerable < TreeNode > vpuNodeList = projectEntity.Vpus.Select(currentVpu => CreateVpuNodes(currentVpu, onlyConfigurable, 
@@ -322,6 +323,7 @@ namespace torneTec.Veos.Components.VeosPlayer.TreeNodes
 
             if(clearImagelist)
             {
+                treeView.ImageList?.Dispose();
                 treeView.ImageList = null;
                 ClearInternalImageList();
                 ClearInternalEntityTypes();
@@ -364,6 +366,7 @@ namespace torneTec.Veos.Components.VeosPlayer.TreeNodes
         internal static void ClearTree(TreeView treeView)
         {
             treeView.Nodes.Clear();
+            treeView.ImageList?.Dispose();
             treeView.ImageList = null;
         }
 
