@@ -91,6 +91,13 @@ namespace torneTec.Veos.Components.VeosPlayer.Tests
                 Assert.Empty(player.InTree.Nodes);
                 Assert.Equal("VEOS Player", player.Form.Text);
                 Assert.Null(player.Controller.CurrentProject);
+
+                // Nothing of a closed project stays selected, shown or deletable
+                player.Controller.Load(Path.Combine(Player.Data, "Demo.osa"));
+                player.OutTree.SelectedNode = Player.Node(player.OutTree, "Demo\\Plant");
+                player.Menu("File", "Close").PerformClick();
+                Player.Raise(player.OutTree, "OnKeyUp", new KeyEventArgs(Keys.Control | Keys.Delete));
+                Assert.Null(Player.All(player.Form).OfType<PropertyGrid>().Single().SelectedObject);
             }
         }
 

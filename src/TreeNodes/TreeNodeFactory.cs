@@ -366,6 +366,9 @@ namespace torneTec.Veos.Components.VeosPlayer.TreeNodes
         internal static void ClearTree(TreeView treeView)
         {
             treeView.Nodes.Clear();
+            // .NET Framework drops the selection with the nodes; Mono keeps it, and the grid and
+            // Ctrl+Del would still act on the closed project's node
+            treeView.SelectedNode = null;
             treeView.ImageList?.Dispose();
             treeView.ImageList = null;
         }
