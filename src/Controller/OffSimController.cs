@@ -745,12 +745,12 @@ namespace torneTec.Veos.Components.VeosPlayer.Controller
             try
             {
                 WaitCursor();
-                // Any exception from the step is swallowed and reported as false, with no message
-                // to the user.
+                // An exception from the step is reported with its text and returns false.
                 return this.simulationControl.Step();
             }
-            catch
+            catch (Exception e)
             {
+                Submit(new ThreadInvocationErrorMessage(e.Message), OffSimMessageType.Error);
             }
             finally
             {
@@ -765,11 +765,12 @@ namespace torneTec.Veos.Components.VeosPlayer.Controller
             try
             {
                 WaitCursor();
-                // As with Step, an exception is swallowed and reported as false.
+                // As with Step, an exception is reported with its text and returns false.
                 return this.simulationControl.Stop();
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Submit(new ThreadInvocationErrorMessage(e.Message), OffSimMessageType.Error);
             }
             finally
             {

@@ -14,6 +14,7 @@ namespace torneTec.Veos.Components.VeosPlayer.Utilities
     {
         private const string Helpfilename = "VEOS.chm";
         private const string HelpDeskFilename = "torneTecHelpDesk.chm";
+        private static Form helpParent;
 
         internal static void ShowContents()
         {
@@ -74,10 +75,14 @@ namespace torneTec.Veos.Components.VeosPlayer.Utilities
             }
             else
             {
-                // An unshown form with a created handle serves as the parent the help call needs.
-                Form form = new Form();
-                form.CreateControl();
-                Help.ShowHelp(form, helpFile, helpNavigator, "");
+                // One unshown form with a created handle, made on the first call, serves as the
+                // parent that every help call needs.
+                if (helpParent == null)
+                {
+                    helpParent = new Form();
+                    helpParent.CreateControl();
+                }
+                Help.ShowHelp(helpParent, helpFile, helpNavigator, "");
             }
         }
     }
