@@ -18,11 +18,11 @@ namespace torneTec.Veos.Components.VeosPlayer.Controller
     /// <summary>
     /// Implements VeosPlayer controller singleton interfacing between GUI and SimulationControl component
     /// </summary>
-    /// <remarks>This angle implements a barrier between GUI access and logic. GUI calls are still executed by GUI thread due to command architecture but underlying commands now access the component via the singleton instance.</remarks>
+    /// <remarks>This layer implements a barrier between GUI access and logic. GUI calls are still executed by GUI thread due to command architecture but underlying commands now access the component via the singleton instance.</remarks>
     internal class OffSimController
     {
         #region Fields
-        private torneTec.Veos.Components.SimulationControl.ISimulationControl simulationControl;
+        private ISimulationControl simulationControl;
         private bool reset = false;
         private bool isBatchModeActive;
         private static OffSimController instance;
@@ -730,7 +730,7 @@ namespace torneTec.Veos.Components.VeosPlayer.Controller
             }
             catch (Exception)
             {
-                Submit(new torneTec.Veos.Components.VeosPlayer.Messages.ErrorSimulationStartMessage(), OffSimMessageType.Error);
+                Submit(new ErrorSimulationStartMessage(), OffSimMessageType.Error);
             }
             finally
             {

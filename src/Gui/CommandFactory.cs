@@ -1150,7 +1150,6 @@ namespace torneTec.Veos.Components.VeosPlayer.Gui
         {
             string destinationPath = this.CreateDestinationDir();
 
-            string message = Resources.ApplicationReadableName + ' ' + OffSimHelper.ApplicationVersion();
             CopyDemoFilesMessage copyDemoFilesMessage = new CopyDemoFilesMessage(destinationPath);
 
             DialogResultCode dialogResult = OffSimApplicationComponent.MessageBrowserPanel.SubmitDisplay(copyDemoFilesMessage);

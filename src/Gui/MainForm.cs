@@ -143,8 +143,8 @@ namespace torneTec.Veos.Components.VeosPlayer.Gui
             Instance.Visible = OffSimController.Instance.VisibleGui;
             OffSimApplicationComponent.MessageBrowserPanel.Submit(
                 new LaunchMessage(
-                    VeosPlayer.Utilities.OffSimHelper.ApplicationMaintenanceVersion(),
-                    VeosPlayer.Utilities.OffSimHelper.VersionLabel()));
+                    OffSimHelper.ApplicationMaintenanceVersion(),
+                    OffSimHelper.VersionLabel()));
         }
 
         
@@ -159,8 +159,8 @@ namespace torneTec.Veos.Components.VeosPlayer.Gui
 
             // The trees are rebuilt only when project availability flips and the new project state
             // is none of the three listed types; the flag is stored afterwards in every case.
-            bool projectPresent2 = newState.ProjectState.IsProjectAvailable;
-            if (projectPresent != projectPresent2)
+            bool newProjectPresent = newState.ProjectState.IsProjectAvailable;
+            if (projectPresent != newProjectPresent)
             {
                 switch (newState.ProjectState.GetType().Name)
                 {
@@ -176,7 +176,7 @@ namespace torneTec.Veos.Components.VeosPlayer.Gui
 
             }
             // SetTime reads this flag to decide whether to show or blank the simulation time.
-            projectPresent = projectPresent2;
+            projectPresent = newProjectPresent;
         }
 
         private void OnControllerProjectChanged(object simulationObject, System.ComponentModel.PropertyChangedEventArgs eventArguments)
@@ -493,7 +493,7 @@ namespace torneTec.Veos.Components.VeosPlayer.Gui
                     default: return;
                 }
             }
-            else if (e.KeyValue == 40 || e.KeyValue == 38)
+            else if (e.KeyCode == Keys.Down || e.KeyCode == Keys.Up)
             {
              
                 TreeView treeView = sender as TreeView;
@@ -586,8 +586,7 @@ namespace torneTec.Veos.Components.VeosPlayer.Gui
             target.Nodes.Clear ();
             foreach (TreeNode node in source.Nodes)
             {
-                object o = node.Clone();
-                target.Nodes.Add((TreeNode)o);
+                target.Nodes.Add((TreeNode)node.Clone());
             }
         }
 

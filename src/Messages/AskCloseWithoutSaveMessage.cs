@@ -255,7 +255,7 @@ namespace torneTec.Veos.Components.VeosPlayer.Messages
     /// </summary>
     public class FileCoppyError : OffSimRawMessage
     {
-        public FileCoppyError(String copyErrorMessage, String CopyErrorMessage)
+        public FileCoppyError(String copyErrorMessage, String linkInfo)
             : base(Severity.Error)
         {
             this.ModuleName = Resources.ApplicationReadableName;
@@ -263,7 +263,7 @@ namespace torneTec.Veos.Components.VeosPlayer.Messages
             this.SubModuleNumber = 1;
             this.MessageCode = 1010;
             this.DialogFormat = DialogFormat.OK;
-            AddParameter(copyErrorMessage, CopyErrorMessage);
+            AddParameter(copyErrorMessage, linkInfo);
         }
     }
 

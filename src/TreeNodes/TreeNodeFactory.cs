@@ -104,10 +104,8 @@ namespace torneTec.Veos.Components.VeosPlayer.TreeNodes
         /// </summary>
         public static ImageList CreateImageList()
         {
-            List < Image > imageList = internalImageList.Values.ToList();
-
             ImageList imageTypeList = new ImageList();
-            imageTypeList.Images.AddRange(imageList.ToArray());
+            imageTypeList.Images.AddRange(internalImageList.Values.ToArray());
 
             return imageTypeList;
         }
@@ -201,10 +199,10 @@ namespace torneTec.Veos.Components.VeosPlayer.TreeNodes
                         IList<IVpuPortDataElementEntity> ConnectedToEntities = portEnt.ConnectedTo;
                         if (ConnectedToEntities != null)
                         {
-                            foreach(IVpuPortDataElementEntity CETE in ConnectedToEntities)
+                            foreach(IVpuPortDataElementEntity connectedToEntity in ConnectedToEntities)
                             {
                                 // Entities are connected, so they need a connection node
-                                CreateConnectionNode(portNode, CETE, currentPort, vpuEntity.Name, Outgoing);
+                                CreateConnectionNode(portNode, connectedToEntity, currentPort, vpuEntity.Name, Outgoing);
                             }
                         }
                     }
@@ -241,7 +239,7 @@ namespace torneTec.Veos.Components.VeosPlayer.TreeNodes
             {
                 // A port "Sig" of size 4 reads "Sig(4)"; each element child reads "[0]", "[1]" and
                 // so on, while its Name keeps the full "Sig[0]".
-                string text = string.Format("{0}({1})", entity.Name, size.ToString());
+                string text = string.Format("{0}({1})", entity.Name, size);
                 TreeNode vectorPortNode = new TreeNode(text)
                 {
                     Name = text
@@ -520,26 +518,26 @@ namespace torneTec.Veos.Components.VeosPlayer.TreeNodes
             if (outgoing)
             {
                 // Outgoing nodes appear over incoming nodes, add icon
-                TreeNode Node2 = MainForm.Instance.editorController.CorrespondingConnectionNode(CommandFactory.Instance.treeViewIncomingPorts, node);
-                if (Node2 != null)
+                TreeNode correspondingNode = MainForm.Instance.editorController.CorrespondingConnectionNode(CommandFactory.Instance.treeViewIncomingPorts, node);
+                if (correspondingNode != null)
                 {
-                    node.SelectedImageIndex = Node2.Parent.SelectedImageIndex;
-                    node.ImageIndex = Node2.Parent.ImageIndex;
+                    node.SelectedImageIndex = correspondingNode.Parent.SelectedImageIndex;
+                    node.ImageIndex = correspondingNode.Parent.ImageIndex;
                 }
 
             }
             else
             {
                 // Incoming nodes appear under outgoing nodes, ensure that icon is set here
-                TreeNode Node2 = MainForm.Instance.editorController.CorrespondingConnectionNode(CommandFactory.Instance.treeViewOutgoingPorts, node);
-                if (Node2 != null)
+                TreeNode correspondingNode = MainForm.Instance.editorController.CorrespondingConnectionNode(CommandFactory.Instance.treeViewOutgoingPorts, node);
+                if (correspondingNode != null)
                 {
-                    node.SelectedImageIndex = Node2.Parent.SelectedImageIndex;
-                    node.ImageIndex = Node2.Parent.ImageIndex;
+                    node.SelectedImageIndex = correspondingNode.Parent.SelectedImageIndex;
+                    node.ImageIndex = correspondingNode.Parent.ImageIndex;
 
                     // Also ensure that outgoing node is properly coloured
-                    Node2.SelectedImageIndex = Node.SelectedImageIndex;
-                    Node2.ImageIndex = Node.ImageIndex;
+                    correspondingNode.SelectedImageIndex = Node.SelectedImageIndex;
+                    correspondingNode.ImageIndex = Node.ImageIndex;
                 }
             }
 

@@ -33,7 +33,7 @@ namespace torneTec.Veos.Components.VeosPlayer.Utilities
             var helpdeskStartInfo = new ProcessStartInfo
             {
                 FileName = helpDeskPath,
-                Arguments = String.Format("{0}", Helpfilename),
+                Arguments = Helpfilename,
                 ErrorDialog = true,
                 UseShellExecute = false,
                 WorkingDirectory = rootPath
