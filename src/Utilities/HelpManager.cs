@@ -4,6 +4,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
+using torneTec.Veos.Libraries.EnvironmentManager;
 
 namespace torneTec.Veos.Components.VeosPlayer.Utilities
 {
@@ -21,7 +22,7 @@ namespace torneTec.Veos.Components.VeosPlayer.Utilities
             String rootPath = "";
             // Rebuild the help file path without its "Online" segments, joined with the system's
             // separator so that the working directory below also exists under Mono
-            String[] paths = torneTec.Veos.Libraries.EnvironmentManager.EnvironmentManager.Instance.ApplicationEnvironment.GetHelpFilePath().Split('\\');
+            String[] paths = EnvironmentManager.Instance.ApplicationEnvironment.GetHelpFilePath().Split('\\');
             foreach (String elem in paths)
             {
                 if (elem != "Online" )
@@ -42,7 +43,7 @@ namespace torneTec.Veos.Components.VeosPlayer.Utilities
             // with the help desk's path.
             try
             {
-                System.Diagnostics.Process.Start(helpdeskStartInfo);
+                Process.Start(helpdeskStartInfo);
             }
             catch(Exception exp)
             {
@@ -53,11 +54,11 @@ namespace torneTec.Veos.Components.VeosPlayer.Utilities
 
         internal static void ShowSearch()
         {
-            ShowHelp(Path.Combine(torneTec.Veos.Libraries.EnvironmentManager.EnvironmentManager.Instance.ApplicationEnvironment.GetHelpFilePath(), HelpDeskFilename), HelpNavigator.Find);
+            ShowHelp(Path.Combine(EnvironmentManager.Instance.ApplicationEnvironment.GetHelpFilePath(), HelpDeskFilename), HelpNavigator.Find);
         }
         internal static void ShowUsing()
         {
-            ShowHelp(Path.Combine(torneTec.Veos.Libraries.EnvironmentManager.EnvironmentManager.Instance.ApplicationEnvironment.GetHelpFilePath(), HelpDeskFilename), HelpNavigator.TableOfContents);
+            ShowHelp(Path.Combine(EnvironmentManager.Instance.ApplicationEnvironment.GetHelpFilePath(), HelpDeskFilename), HelpNavigator.TableOfContents);
         }
 
         private static void ShowHelp(string helpFile, HelpNavigator helpNavigator)

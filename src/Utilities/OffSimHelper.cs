@@ -1,4 +1,5 @@
 using System;
+using torneTec.Veos.Libraries.EnvironmentManager;
 
 namespace torneTec.Veos.Components.VeosPlayer.Utilities
 {
@@ -6,7 +7,7 @@ namespace torneTec.Veos.Components.VeosPlayer.Utilities
     {
         internal static string VersionLabel()
         {
-            torneTec.Veos.Libraries.EnvironmentManager.IProductVersion version = GetCurrentProductInstallationVersion();
+            IProductVersion version = GetCurrentProductInstallationVersion();
             uint patchLevel = version.PatchLevel;
             uint hotfixLevel = version.HotfixLevel;
 
@@ -32,16 +33,16 @@ namespace torneTec.Veos.Components.VeosPlayer.Utilities
         }
         internal static string ApplicationVersion()
         {
-            return torneTec.Veos.Libraries.EnvironmentManager.EnvironmentManager.Instance.ApplicationInformation.ApplicationVersionAsString;
+            return EnvironmentManager.Instance.ApplicationInformation.ApplicationVersionAsString;
         }
         internal static string ApplicationMaintenanceVersion()
         {
             return GetCurrentProductInstallationVersion().GetApplicationMaintenanceVersion();
         }
 
-        private static torneTec.Veos.Libraries.EnvironmentManager.IProductVersion GetCurrentProductInstallationVersion()
+        private static IProductVersion GetCurrentProductInstallationVersion()
         {
-            return torneTec.Veos.Libraries.EnvironmentManager.EnvironmentManager.Instance.InstallationContext.CurrentProduct.EffectiveProductVersion;
+            return EnvironmentManager.Instance.InstallationContext.CurrentProduct.EffectiveProductVersion;
         }
         private static Version GetCurrentProductVersion()
         {
