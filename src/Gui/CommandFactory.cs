@@ -1226,16 +1226,11 @@ namespace torneTec.Veos.Components.VeosPlayer.Gui
         /// <param name="destPath">The dest path.</param>
         private void CopyDirectory(string sourcePath, string destPath)
         {
-            // When the destination already exists, the earlier copies of the archives copied below
-            // are deleted first; the user's own files and subfolders are kept. This lets File.Copy
-            // below, which does not overwrite, succeed on a repeated copy.
+            // In an existing destination the earlier copies of the archives are overwritten, so a
+            // repeated copy succeeds; the user's own files and subfolders are kept.
             if (!Directory.Exists(destPath))
             {
                 Directory.CreateDirectory(destPath);
-            }
-            else
-            {
-                Array.ForEach(Directory.GetFiles(sourcePath).Where(file => file.EndsWith(".zip")).ToArray(), file => File.Delete(Path.Combine(destPath, Path.GetFileName(file))));
             }
 
             foreach (string fileSourcePath in Directory.GetFiles(sourcePath))
@@ -1245,7 +1240,7 @@ namespace torneTec.Veos.Components.VeosPlayer.Gui
                 if (fileSourcePath.EndsWith(".zip"))
                 {
                     string fileDestPath = Path.Combine(destPath, Path.GetFileName(fileSourcePath));
-                    File.Copy(fileSourcePath, fileDestPath);
+                    File.Copy(fileSourcePath, fileDestPath, true);
                 }
             }
         }
